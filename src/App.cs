@@ -24,7 +24,6 @@ using System.Diagnostics.Eventing.Reader;
 using System.Security.Principal;
 using System.Security.Permissions;
 using HSUCF.WPF.Controls;
-using Hundsun.Framework.H5Common;
 using System.Security.Cryptography;
 using System.Web;
 using System.Runtime.InteropServices.ComTypes;

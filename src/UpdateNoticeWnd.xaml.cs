@@ -98,6 +98,12 @@ namespace EIRT
         }
     }
 
+    public enum UpdateNoticeState
+    {
+        Ok,
+        Cancel
+    }
+
     public class UpdateNoticeStateChangedEventArgs : EventArgs
     {
         public UpdateNoticeStateChangedEventArgs(UpdateNoticeState state)

@@ -1,6 +1,5 @@
 using COM.T2;
 using COM.XmlOperate;
-using EIRT.Login.V2;
 using HSUCF.WPF;
 using HSUCF.WPF.Controls;
 using System;

@@ -1,7 +1,5 @@
 using COM.T2;
 using COM.XmlOperate;
-using EIRT.Login.UserControls;
-using HSUCF.CFG;
 using HSUCF.WPF.Controls;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
@@ -111,7 +109,9 @@ namespace EIRT.Login.Window
             // limits of 6 to 20, a 5-character or a 21-character password is rejected.
             if ((HsSecureTextBox.Decode(stNewPassword.Value).Length < 6) || (HsSecureTextBox.Decode(stNewPassword.Value).Length > 20))
             {
-                HsMessageBox.Show("Login_ChangePwd_NewPwd_Long");
+                HsMessageBox.Show(IniOperate.GetDisplaySetting("Login_Error"
+                                ,"Login_ChangePwd_NewPwd_Long"
+                                ,enumBizType.ERROR));
                 stNewPassword.Clear();
                 stSurePassword.Clear();
                 stNewPassword.Focus();
@@ -120,7 +120,9 @@ namespace EIRT.Login.Window
 
             if (!NewPwdRegularJudge(HsSecureTextBox.Decode(stNewPassword.Value)))
             {
-                HsMessageBox.Show("Login_ChangePwd_NewPwd_ruleBreak");
+                HsMessageBox.Show(IniOperate.GetDisplaySetting("Login_Error"
+                                ,"Login_ChangePwd_NewPwd_ruleBreak"
+                                ,enumBizType.ERROR));
                 stNewPassword.Clear();
                 stSurePassword.Clear();
                 stNewPassword.Focus();
