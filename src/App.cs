@@ -68,6 +68,7 @@ namespace EIRT
 
             SystemEvents.PowerModeChanged += new PowerModeChangedEventHandler(SystemEvents_PowerModeChanged);
             SystemEvents.SessionSwitch += new SessionSwitchEventHandler(SystemEvents_SessionSwitch);
+            ConnectT2();
         }
 
 
@@ -224,6 +225,7 @@ namespace EIRT
                     t2.OnRegister += (sd, e) =>
                         {
                             Msg("T2连接成功!");
+                            AutoUpdate();
                         };
                     t2.OnClose += (sd, e) =>
                         {
@@ -231,7 +233,7 @@ namespace EIRT
                         };
                     t2.Configuration = new T2Configuration();
                     t2.Configuration.LicenseFile = AppDomain.CurrentDomain.BaseDirectory + @"\Config\sys\Communication\license.dat";
-                    t2.Configuration.Servers = "192.168.75.54:8001";
+                    t2.Configuration.Servers = ConfigurationManager.AppSettings["T2Servers"];
                     t2.Configuration.UpdateTopic = "secu.file_update";
                     t2.Configuration.UpdateFilterDir = "O4";
                     t2.Configuration.UpdateSaveDir = @"temp\update\download";
@@ -248,12 +250,24 @@ namespace EIRT
         }
         private void Msg(string msg, bool isLog = false)
         {
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                LoginWnd login = MainWindow as LoginWnd;
+                if (login != null)
+                {
+                    login.txtStatus.Text = msg;
+                }
+            }));
+            if (isLog)
+            {
+                UcfContext.LogInfo(msg);
+            }
         }
         private static string EscapeSqlValue(string value)
         {
             return value == null ? null : value.Replace("'", "''");
         }
-        private bool ValidUser(string user, string pwd)
+        internal bool ValidUser(string user, string pwd)
         {
             IT2DataHandler t2 = UcfContext.T2;
             Msg("验证用户名密码...");
@@ -339,7 +353,18 @@ namespace EIRT
 
         private int AutoUpdater_OnUpdate(string size, string date)
         {
-            return 1;
+            int result = 0;
+            Dispatcher.Invoke(new Action(() =>
+            {
+                UpdateNoticeWnd notice = new UpdateNoticeWnd();
+                notice.SetMessage(size, date);
+                notice.NoticeStateChanged += (sd, e) =>
+                {
+                    result = e.UpdateNoticeState == UpdateNoticeState.Ok ? 1 : 0;
+                };
+                notice.ShowDialog();
+            }));
+            return result;
         }
     }
 }
