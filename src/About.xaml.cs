@@ -25,6 +25,7 @@ namespace EIRT
             System.Drawing.Bitmap stamp = new System.Drawing.Bitmap("Image/logo_about.png");
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             stamp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+            stamp.Dispose();
             System.Windows.Media.ImageBrush ib = new System.Windows.Media.ImageBrush();
             System.Windows.Media.ImageSourceConverter isc = new System.Windows.Media.ImageSourceConverter();
             ib.ImageSource = (System.Windows.Media.ImageSource)isc.ConvertFrom(ms);

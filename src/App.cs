@@ -278,10 +278,14 @@ namespace EIRT
                 packer.AddField("action", T2PackerFieldType.T2_VT_STRING, 16000000, 4);
                 packer.AddField("sDSName", T2PackerFieldType.T2_VT_STRING, 16000000, 4);
                 packer.AddField("selectText", T2PackerFieldType.T2_VT_STRING, 16000000, 4);
+                packer.AddField("name", T2PackerFieldType.T2_VT_STRING, 16000000, 4);
+                packer.AddField("password", T2PackerFieldType.T2_VT_STRING, 16000000, 4);
 
                 packer.AddValue("1");
                 packer.AddValue("usersvr");
-                packer.AddValue(string.Format("select * from UcfUserInfo where name='{0}' && password='{1}'", EscapeSqlValue(user), EscapeSqlValue(pwd)));
+                packer.AddValue("select * from UcfUserInfo where name=@name && password=@password");
+                packer.AddValue(user);
+                packer.AddValue(pwd);
                 packer.EndPack();
 
                 IT2ESBMessage msg = t2.SyncSend(70, packer);

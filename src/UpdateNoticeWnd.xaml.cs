@@ -59,6 +59,7 @@ namespace EIRT
                     TimeoutText.Text = _timeoutCounter.ToString();
                 };
             updateTimeoutTextTimer.Start();
+            this.Closed += (s, e) => updateTimeoutTextTimer.Stop();
         }
 
         public void SetMessage(string size, string date)
@@ -69,8 +70,9 @@ namespace EIRT
         void UpdateNoticeWnd_Loaded(object sender, RoutedEventArgs e)
         {
             Screen scr = Screen.FromHandle(new WindowInteropHelper(this).Handle);
-            Left = scr.WorkingArea.Width - this.Width;
-            Top = scr.WorkingArea.Height - this.Height;
+            Point workingAreaEnd = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(new Point(scr.WorkingArea.Right, scr.WorkingArea.Bottom));
+            Left = workingAreaEnd.X - this.Width;
+            Top = workingAreaEnd.Y - this.Height;
 
             DoubleAnimation transUpAnimation = new DoubleAnimation(0, new Duration(new TimeSpan(0, 0, 0, 1, 500)));
             transUpAnimation.EasingFunction = new CubicEase() { EasingMode = EasingMode.EaseOut };

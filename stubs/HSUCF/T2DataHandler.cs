@@ -1,10 +1,12 @@
 // Stand-in for the maker's T2 client library and its server, which can't be had: the handler
 // connects to the data server (MariaDB) itself and answers function 70 (runs the query it is
-// sent), 71 (login-password change) and 72 (trade-password change).
+// sent, with the request's other fields as its parameters), 71 (login-password change) and 72
+// (trade-password change).
 using System;
 using System.Data;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using MySqlConnector;
 
 namespace HSUCF.Communication
@@ -140,7 +142,7 @@ namespace HSUCF.Communication
             {
                 throw new T2CommunicationException("T2未连接");
             }
-            IT2UnPacker request = GetT2UnPacker(packer.Body);
+            T2UnPacker request = new T2UnPacker(packer.Body);
             try
             {
                 switch (funcNo)
@@ -148,7 +150,7 @@ namespace HSUCF.Communication
                     case 70:
                         if (request.GetStr("action") == "1")
                         {
-                            return Query(request.GetStr("sDSName"), request.GetStr("selectText"));
+                            return Query(request.GetStr("sDSName"), request.GetStr("selectText"), request);
                         }
                         break;
                     case 71:
@@ -168,27 +170,33 @@ namespace HSUCF.Communication
             }
         }
 
-        private IT2ESBMessage Query(string database, string sql)
+        private IT2ESBMessage Query(string database, string sql, T2UnPacker request)
         {
             connection.ChangeDatabase(database);
             using (MySqlCommand cmd = new MySqlCommand(sql, connection))
-            using (MySqlDataReader reader = cmd.ExecuteReader())
             {
-                T2Packer answer = new T2Packer();
-                answer.BeginPack();
-                for (int i = 0; i < reader.FieldCount; i++)
+                foreach (string field in request.Fields.Except(new[] { "action", "sDSName", "selectText" }))
                 {
-                    answer.AddField(reader.GetName(i), T2PackerFieldType.T2_VT_STRING, 0, 0);
+                    cmd.Parameters.AddWithValue("@" + field, request.GetStr(field));
                 }
-                while (reader.Read())
+                using (MySqlDataReader reader = cmd.ExecuteReader())
                 {
+                    T2Packer answer = new T2Packer();
+                    answer.BeginPack();
                     for (int i = 0; i < reader.FieldCount; i++)
                     {
-                        answer.AddValue(reader.IsDBNull(i) ? null : Convert.ToString(reader.GetValue(i), CultureInfo.InvariantCulture));
+                        answer.AddField(reader.GetName(i), T2PackerFieldType.T2_VT_STRING, 0, 0);
                     }
+                    while (reader.Read())
+                    {
+                        for (int i = 0; i < reader.FieldCount; i++)
+                        {
+                            answer.AddValue(reader.IsDBNull(i) ? null : Convert.ToString(reader.GetValue(i), CultureInfo.InvariantCulture));
+                        }
+                    }
+                    answer.EndPack();
+                    return new T2Message(0, null, answer.Body);
                 }
-                answer.EndPack();
-                return new T2Message(0, null, answer.Body);
             }
         }
 

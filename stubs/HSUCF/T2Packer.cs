@@ -82,6 +82,11 @@ namespace HSUCF.Communication
             }
         }
 
+        internal string[] Fields
+        {
+            get { return fields; }
+        }
+
         public bool IsEmpty
         {
             get { return values.Length == 0; }

@@ -42,9 +42,13 @@ namespace EIRT.Tests
             packer.AddField("action", T2PackerFieldType.T2_VT_STRING, 16000000, 4);
             packer.AddField("sDSName", T2PackerFieldType.T2_VT_STRING, 16000000, 4);
             packer.AddField("selectText", T2PackerFieldType.T2_VT_STRING, 16000000, 4);
+            packer.AddField("name", T2PackerFieldType.T2_VT_STRING, 16000000, 4);
+            packer.AddField("password", T2PackerFieldType.T2_VT_STRING, 16000000, 4);
             packer.AddValue("1");
             packer.AddValue("usersvr");
-            packer.AddValue(string.Format("select * from UcfUserInfo where name='{0}' && {1}='{2}'", User, column, storedPwd));
+            packer.AddValue(string.Format("select * from UcfUserInfo where name=@name && {0}=@password", column));
+            packer.AddValue(User);
+            packer.AddValue(storedPwd);
             packer.EndPack();
             IT2ESBMessage msg = t2.SyncSend(70, packer);
             Assert.Equal(0, msg.ErrorNo);
