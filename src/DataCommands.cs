@@ -39,7 +39,7 @@ namespace EIRT
         /// </summary>
         public static bool intHotKey(bool isShowWaring = false)
         {
-            bool catchedException = true;
+            bool noException = true;
             try
             {
                 // A missing key is not an error. The command is left unchanged and the return
@@ -67,7 +67,7 @@ namespace EIRT
                 HSUCF.WPF.Core.UcfContext.LogError(ex.Message);
                 // The flag is only ever cleared, so any single failure makes the whole call return
                 // false.
-                catchedException = false;
+                noException = false;
             }
             try
             {
@@ -85,7 +85,7 @@ namespace EIRT
                     MessageBox.Show("快捷键冲突：" + GlobalData.BtnHotKey["Sell"].ModiKeys + "+" + GlobalData.BtnHotKey["Sell"].HotKey + "，使用系统默认快捷键。");
                 }
                 HSUCF.WPF.Core.UcfContext.LogError(ex.Message);
-                catchedException = false;
+                noException = false;
             }
             try
             {
@@ -103,7 +103,7 @@ namespace EIRT
                     MessageBox.Show("快捷键冲突：" + GlobalData.BtnHotKey["Revoke"].ModiKeys + "+" + GlobalData.BtnHotKey["Revoke"].HotKey + "，使用系统默认快捷键。");
                 }
                 HSUCF.WPF.Core.UcfContext.LogError(ex.Message);
-                catchedException = false;
+                noException = false;
             }
 
             try
@@ -123,7 +123,7 @@ namespace EIRT
                     MessageBox.Show("快捷键冲突：" + GlobalData.BtnHotKey["Position"].ModiKeys + "+" + GlobalData.BtnHotKey["Position"].HotKey + "，使用系统默认快捷键。");
                 }
                 HSUCF.WPF.Core.UcfContext.LogError(ex.Message);
-                catchedException = false;
+                noException = false;
             }
 
             try
@@ -143,7 +143,7 @@ namespace EIRT
                     MessageBox.Show("快捷键冲突：" + GlobalData.BtnHotKey["Entrust"].ModiKeys + "+" + GlobalData.BtnHotKey["Entrust"].HotKey + "，使用系统默认快捷键。");
                 }
                 HSUCF.WPF.Core.UcfContext.LogError(ex.Message);
-                catchedException = false;
+                noException = false;
             }
             try
             {
@@ -162,9 +162,9 @@ namespace EIRT
                     MessageBox.Show("快捷键冲突：" + GlobalData.BtnHotKey["Record"].ModiKeys + "+" + GlobalData.BtnHotKey["Record"].HotKey + "，使用系统默认快捷键。");
                 }
                 HSUCF.WPF.Core.UcfContext.LogError(ex.Message);
-                catchedException = false;
+                noException = false;
             }
-            return catchedException;
+            return noException;
         }
 
 
