@@ -24,7 +24,7 @@ namespace EIRT.Login.Window
 
         #region IPropertyNotify实现
         public event PropertyChangedEventHandler PropertyChanged;
-        private void OnNotifyPropertyChanging(string propertyName)
+        private void OnNotifyPropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)
             {
